@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class CarouselPanelViewUnityUI : MonoBehaviour
 {
-    public CarouselPromotionsViewControllerUnityUI mainController;
+    public CarouselPromotionsViewController mainController;
 
     public RawImage image;
     public RawImage icon;

@@ -49,7 +49,7 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
 
     //Private vars
     private UIPanel mainPanel;
-    private CarouselPagerController pagerController;
+    private CarouselPagerControllerUnityUI pagerController;
     private bool inMainPanelTransition = true;
     private UIPanel initPromotionalPanel;
 
@@ -121,7 +121,7 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
 
         initPromotionalPanel = mainPanel.transform.FindChild("CarouselPromotionsPanels").FindChild("Panel").GetComponent<UIPanel>();
 
-        pagerController = mainPanel.GetComponentInChildren<CarouselPagerController>();
+        pagerController = mainPanel.GetComponentInChildren<CarouselPagerControllerUnityUI>();
 
         showButton.SetActive(false);
         mainPanel.ResetAndUpdateAnchors();
@@ -450,13 +450,13 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
     {
         panelsList.Sort(ComparePanelsOrder);
 
-        CarouselPanelView panelView;
+        CarouselPanelViewUnityUI panelView;
         int promotionIndex = 0;
         for (int i = 0; i < panelsList.Count; i++)
         {
             promotionIndex = Mod(panelIndex + i, promotions.Count);
 
-            panelView = panelsList[i].GetComponent<CarouselPanelView>();
+            panelView = panelsList[i].GetComponent<CarouselPanelViewUnityUI>();
             
             panelView.icon.mainTexture = promotions[promotionIndex].icon;
             panelView.image.mainTexture = promotions[promotionIndex].image;
