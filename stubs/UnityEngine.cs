@@ -265,10 +265,7 @@ namespace UnityEngine
             objects.Clear();
             started.Clear();
             routines.Clear();
-            Input.mousePosition = Vector3.zero;
-            Input.pointerHeld = false;
-            Input.NextFrame();
-            Input.NextFrame();
+            Input.Reset();
         }
 
         internal static void StartCoroutine(IEnumerator routine)
@@ -419,6 +416,12 @@ namespace UnityEngine
         private static bool down;
         private static bool held;
         private static bool up;
+
+        internal static void Reset()
+        {
+            mousePosition = Vector3.zero;
+            pointerHeld = down = held = up = false;
+        }
 
         internal static void NextFrame()
         {
