@@ -24,7 +24,7 @@ public class CarouselPagerControllerUnityUI : MonoBehaviour
         pageItems[0].color = enabledSpriteColor;
         for (int i = 1; i <= pageCount - 1; i++)
         {
-            RectTransform newItem = GameObject.Instantiate<RectTransform>(initItem).GetComponent<RectTransform>();
+            RectTransform newItem = GameObject.Instantiate<RectTransform>(initItem);
             newItem.name = initItem.name;
             newItem.SetParent(initItem.parent);
             newItem.localScale = Vector3.one;

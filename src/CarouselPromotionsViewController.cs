@@ -341,13 +341,13 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
         maxPanelPosition = initPromotionalPanel.width;
         minPanelPosition = -(initPromotionalPanel.width - panelOffset / 2);
 
-        UIPanel leftPanel = GameObject.Instantiate<UIPanel>(initPromotionalPanel).GetComponent<UIPanel>();
+        UIPanel leftPanel = GameObject.Instantiate<UIPanel>(initPromotionalPanel);
         leftPanel.name = initPromotionalPanel.name;
         leftPanel.transform.parent = initPromotionalPanel.transform.parent;
         leftPanel.transform.localScale = Vector3.one;
         leftPanel.SetAnchorPosition(Vector2.right * minPanelPosition);
 
-        UIPanel rightPanel = GameObject.Instantiate<UIPanel>(initPromotionalPanel).GetComponent<UIPanel>();
+        UIPanel rightPanel = GameObject.Instantiate<UIPanel>(initPromotionalPanel);
         rightPanel.name = initPromotionalPanel.name;
         rightPanel.transform.parent = initPromotionalPanel.transform.parent;
         rightPanel.transform.localScale = Vector3.one;
