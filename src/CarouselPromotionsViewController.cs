@@ -761,9 +761,7 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
 
     private int ComparePanelsOrder(UIPanel panelA, UIPanel panelB)
     {
-        Vector2 positionA = panelA.GetAnchorPosition();
-
-        return positionA.x.CompareTo(panelB.GetAnchorPosition().x);
+        return panelA.GetAnchorPosition().x.CompareTo(panelB.GetAnchorPosition().x);
     }
 
     private int Mod(int number, int n)
