@@ -716,15 +716,15 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
 
     private UIPanel GetLefterPanel()
     {
-        float minDistance = Mathf.Infinity;
+        float minPosition = Mathf.Infinity;
         UIPanel selectedPanel = null;
 
         foreach (UIPanel panel in panelsList)
         {
-            if (panel.GetAnchorPosition().x < minDistance)
+            if (panel.GetAnchorPosition().x < minPosition)
             {
                 selectedPanel = panel;
-                minDistance = panel.GetAnchorPosition().x;
+                minPosition = panel.GetAnchorPosition().x;
             }
         }
         return selectedPanel;
@@ -732,15 +732,15 @@ public class CarouselPromotionsViewController : CrossPromotionsViewController
 
     private UIPanel GetRighterPanel()
     {
-        float maxDistance = Mathf.NegativeInfinity;
+        float maxPosition = Mathf.NegativeInfinity;
         UIPanel selectedPanel = null;
 
         foreach (UIPanel panel in panelsList)
         {
-            if (panel.GetAnchorPosition().x > maxDistance)
+            if (panel.GetAnchorPosition().x > maxPosition)
             {
                 selectedPanel = panel;
-                maxDistance = panel.GetAnchorPosition().x;
+                maxPosition = panel.GetAnchorPosition().x;
             }
         }
         return selectedPanel;
